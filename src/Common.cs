@@ -24,7 +24,7 @@ namespace Common
         }
         public static void RegisterJS(string src)
         {
-            ((System.Web.UI.Page)HttpContext.Current.CurrentHandler).ClientScript.RegisterClientScriptBlock(((System.Web.UI.Page)HttpContext.Current.CurrentHandler).GetType(), "", "<script language=javascript src='" + src + "'></script>");
+            ((System.Web.UI.Page)HttpContext.Current.CurrentHandler).ClientScript.RegisterClientScriptBlock(((System.Web.UI.Page)HttpContext.Current.CurrentHandler).GetType(), src, "<script language=javascript src='" + src + "'></script>");
         }
         /// <summary>
         /// 执行JS
@@ -32,7 +32,7 @@ namespace Common
         /// <param name="strJS"></param>
         public static void RunJS(string strJS)
         {
-            ((System.Web.UI.Page)HttpContext.Current.CurrentHandler).ClientScript.RegisterStartupScript(((System.Web.UI.Page)HttpContext.Current.CurrentHandler).GetType(), "", strJS, true);
+            ((System.Web.UI.Page)HttpContext.Current.CurrentHandler).ClientScript.RegisterStartupScript(((System.Web.UI.Page)HttpContext.Current.CurrentHandler).GetType(), strJS, strJS + ";", true);
         }
     }
     /// <summary>
