@@ -49,7 +49,7 @@ namespace Common
         private bool showPageGo = true;     //是否显示指定页面跳转
         private int showPageLan = 1;        //1中文,2英文,11纯数字
         private Hashtable Lan = new Hashtable();
-        private string hashKey = "YourKey123";
+        private string hashKey = System.Configuration.ConfigurationManager.AppSettings["PagerHashKey"] ?? "YourKey123";  //条件加密密钥，在appSettings的PagerHashKey中设置
 
         /// <summary>
         /// 当前页码【必须】
@@ -481,11 +481,11 @@ namespace Common
                 sb.Append(" <a  href=\"#\" ");
                 if (preStr.IndexOf('?') != -1)
                 {
-                    sb.Append(("onclick=\"self.location.href='" + preStr + "&" + this.ID + "=' + document.getElementById('txt" + this.ID + "').value+'" + CreateSWO() + "';\" ").Replace("?&", "?"));
+                    sb.Append("onclick=\"self.location.href='" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode((preStr + "&" + this.ID + "=").Replace("?&", "?"))) + "' + document.getElementById('txt" + this.ID + "').value+'" + CreateSWO() + "';\" ");
                 }
                 else
                 {
-                    sb.Append(" onclick=\"self.location.href='" + preStr + "?" + this.ID + "=' + document.getElementById('txt" + this.ID + "').value+'" + CreateSWO() + "';\" ");
+                    sb.Append(" onclick=\"self.location.href='" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(preStr)) + "?" + this.ID + "=' + document.getElementById('txt" + this.ID + "').value+'" + CreateSWO() + "';\" ");
                 }
                 sb.Append(">" + Lan["Go"].ToString() + "</a>");
             }

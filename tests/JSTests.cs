@@ -22,7 +22,7 @@ namespace Common.Tests
     }
 
     /// <summary>
-    /// 调用JS各方法的测试页，不引用xunit以便在宿主中加载
+    /// 调用JS各方法、显示Pager的测试页，不引用xunit以便在宿主中加载
     /// </summary>
     public class JSPage : Page
     {
@@ -50,6 +50,11 @@ namespace Common.Tests
                     JS.RegisterJS("/b.js");
                     JS.RegisterJS("/a.js");
                     break;
+                case "pager":
+                    Pager pager = new Pager { ID = "pg", PageOrder = "Id DESC" };
+                    Controls.Add(pager);
+                    pager.SetPage(95);
+                    break;
                 default:
                     JS.Redirect("/next.aspx");
                     break;
@@ -70,7 +75,7 @@ namespace Common.Tests
             {
                 string dir = Path.Combine(Path.GetTempPath(), "common-js-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(Path.Combine(dir, "bin"));
-                File.WriteAllText(Path.Combine(dir, "web.config"), "<configuration><system.web><httpHandlers><add verb=\"*\" path=\"js.axd\" type=\"" + typeof(JSPage).FullName + ", " + typeof(JSPage).Assembly.GetName().Name + "\" /></httpHandlers></system.web></configuration>");
+                File.WriteAllText(Path.Combine(dir, "web.config"), "<configuration><appSettings><add key=\"PagerHashKey\" value=\"TestKey\" /></appSettings><system.web><httpHandlers><add verb=\"*\" path=\"js.axd\" type=\"" + typeof(JSPage).FullName + ", " + typeof(JSPage).Assembly.GetName().Name + "\" /></httpHandlers></system.web></configuration>");
                 foreach (Type type in new Type[] { typeof(JSPage), typeof(JS) })
                 {
                     File.Copy(type.Assembly.Location, Path.Combine(dir, "bin", Path.GetFileName(type.Assembly.Location)));

@@ -7,8 +7,21 @@ using Xunit;
 
 namespace Common.Tests
 {
-    public class PagerTests : IDisposable
+    public class PagerTests : IClassFixture<JSTests.Site>, IDisposable
     {
+        static PagerTests()
+        {
+            //Mono的配置系统须有站点的虚拟路径，否则读appSettings出错
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+        }
+
+        private readonly Host host;
+
+        public PagerTests(JSTests.Site site)
+        {
+            host = site.Host;
+        }
+
         public void Dispose()
         {
             HttpContext.Current = null;
@@ -38,6 +51,12 @@ namespace Common.Tests
             Assert.Contains("<a href=\"/list.aspx?x=1&pg=1\">", html);
             Assert.Contains("<a href=\"/list.aspx?x=1&pg=3\">", html);
             Assert.Contains("<a href=\"/list.aspx?x=1&pg=5\">", html);
+            Assert.Contains("self.location.href='/list.aspx?x=1", html);
+
+            Request("pg=2&x=';alert(1);'");
+            pager = new Pager { ID = "pg" };
+            pager.SetPage(95);
+            Assert.Contains("self.location.href='/list.aspx?x=\\u0027;alert(1);\\u0027", Render(pager));
         }
 
         [Fact]
@@ -63,6 +82,7 @@ namespace Common.Tests
             pager.SetPage(95);
             Match link = Regex.Match(Render(pager), "href=\"/list.aspx\\?pg=2(&pgw=\\w+&pgo=\\w+)\"");
             Assert.True(link.Success);
+            Assert.Equal("Id DESC", EnDeStr.DecryptDES(Regex.Match(host.Get("job=pager"), "pgo=(\\w+)").Groups[1].Value, "TestKey"));
 
             Request("pg=2" + link.Groups[1].Value);
             Pager next = new Pager { ID = "pg" };
