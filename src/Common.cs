@@ -233,22 +233,22 @@ namespace Common
             //清除URL上自身的pageIndex参数
             pathAndQuery = Regex.Replace(pathAndQuery, "&{0,1}" + this.ID + "=\\d*", "", RegexOptions.IgnoreCase);
             pathAndQuery = Regex.Replace(pathAndQuery, "&{0,1}" + this.ID + "s=\\d*", "", RegexOptions.IgnoreCase);
-            string pathAndQuery2;
+            string restQuery;
             //清除URL上自身的pageWhere参数
             if (pathAndQuery.IndexOf("&" + this.ID + "w=") >= 0)
             {
-                pathAndQuery2 = pathAndQuery.Substring(pathAndQuery.IndexOf("&" + this.ID + "w=") + 1);
+                restQuery = pathAndQuery.Substring(pathAndQuery.IndexOf("&" + this.ID + "w=") + 1);
                 pathAndQuery = pathAndQuery.Substring(0, pathAndQuery.IndexOf("&" + this.ID + "w="));
-                if (pathAndQuery2.IndexOf("&") >= 0)
-                    pathAndQuery += pathAndQuery2.Substring(pathAndQuery2.IndexOf("&"));
+                if (restQuery.IndexOf("&") >= 0)
+                    pathAndQuery += restQuery.Substring(restQuery.IndexOf("&"));
             }
             //清除URL上自身的pageOrder参数
             if (pathAndQuery.IndexOf("&" + this.ID + "o=") >= 0)
             {
-                pathAndQuery2 = pathAndQuery.Substring(pathAndQuery.IndexOf("&" + this.ID + "o=") + 1);
+                restQuery = pathAndQuery.Substring(pathAndQuery.IndexOf("&" + this.ID + "o=") + 1);
                 pathAndQuery = pathAndQuery.Substring(0, pathAndQuery.IndexOf("&" + this.ID + "o="));
-                if (pathAndQuery2.IndexOf("&") >= 0)
-                    pathAndQuery += pathAndQuery2.Substring(pathAndQuery2.IndexOf("&"));
+                if (restQuery.IndexOf("&") >= 0)
+                    pathAndQuery += restQuery.Substring(restQuery.IndexOf("&"));
             }
             return pathAndQuery;
         }
