@@ -285,9 +285,8 @@ namespace Common
         /// <returns>页码链接</returns>
         private string ParsePageUrl(int pageNum, string pageTitle)
         {
-            string swoStr = "";
             //生成带SWO传值的地址
-            swoStr += CreateSWO();
+            string swoStr = CreateSWO();
             string preStr = GetPageUrlPrefix();
             if (preStr.IndexOf('?') != -1)
                 return (" <a href=\"" + preStr + "&" + this.ID + "=" + ParsePageNum(pageNum) + swoStr + "\">" + pageTitle + "</a> ").Replace("?&", "?");
